@@ -1,5 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml.Schema;
 using Xunit;
 
@@ -8,6 +11,17 @@ namespace tests
     public class PluginTcheTests
     {
         private readonly nfsecomum.IPluginSolucao plugin = new plugins.plugin_tche();
+        private static readonly string url = IniciaServidorTche();
+
+        private static string IniciaServidorTche()
+        {
+            TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
+            livre.Start();
+            int porta = ((IPEndPoint)livre.LocalEndpoint).Port;
+            livre.Stop();
+            new servidor_tche.ServidorTche(porta);
+            return "http://localhost:" + porta + "/";
+        }
 
         private static nfsetipos.tcCpfCnpj Cnpj(string cnpj)
         {
@@ -106,6 +120,30 @@ namespace tests
         {
             string resposta = "";
             Assert.Throws<XmlSchemaValidationException>(() => plugin.BeltaroConsultarNfseRps(ConsultaRps("1122233300018", "15"), "http://localhost:1/", null, ref resposta));
+        }
+
+        [Fact]
+        public void ConsultarNfseRpsDeRpsQueOServidorTem()
+        {
+            Directory.CreateDirectory("lotes");
+            File.WriteAllText(Path.Combine("lotes", "11222333000181.15.A1"), "2021-11-22T08:30:00\n");
+            string resposta = "";
+            plugin.BeltaroConsultarNfseRps(ConsultaRps("11222333000181", "15"), url, null, ref resposta);
+            Assert.Contains("<CompNfse><Nfse><InfNfse><Numero>202100000042</Numero><CodigoVerificacao>X7K2M9</CodigoVerificacao><DataEmissao>2021-11-22T08:30:00</DataEmissao>", resposta);
+            Assert.Contains("<IdentificacaoRps><Numero>15</Numero><Serie>A1</Serie>", resposta);
+        }
+
+        [Fact]
+        public void ConsultarLoteRpsPeloProtocolo()
+        {
+            nfsetipos.BeltaroConsultarLoteRpsEnvio envio = new nfsetipos.BeltaroConsultarLoteRpsEnvio();
+            envio.ConsultarLoteRpsEnvio = new nfsetipos.ConsultarLoteRpsEnvio { Protocolo = "16.A1.1" };
+            envio.ConsultarLoteRpsEnvio.Prestador = new nfsetipos.tcIdentificacaoPrestador { CpfCnpj = Cnpj("11222333000181") };
+            envio.Credenciais = new nfsetipos.tcCredenciais();
+            string resposta = "";
+            plugin.BeltaroConsultarLoteRps(envio, url, null, ref resposta);
+            Assert.StartsWith("<ConsultarLoteRpsResposta", resposta);
+            Assert.Contains("<Situacao>4</Situacao><ListaNfse><CompNfse><Nfse><InfNfse><Numero>202100000043</Numero>", resposta);
         }
     }
 }
