@@ -137,23 +137,23 @@ namespace plugins
                 XmlNodeList listCodigoVerificacao = docSoap.GetElementsByTagName("CodigoVerificacao", "*");
                 XmlNodeList listIdentificacaoRps = docSoap.GetElementsByTagName("IdentificacaoRps", "*");
 
-                // data de emissao
-                string numCompletoNFSe = envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item + "." + listNumero[2].InnerText + "." + listSerie[0].InnerText;
-                string dtAux;
-                dtAux = System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
-                try
-                {
-
-                    StreamReader lote = new StreamReader("lotes\\" + numCompletoNFSe);
-                    dtAux = lote.ReadLine();
-
-                }
-                catch (Exception ex)
-                {
-                    nfsecomum.Log.WriteLine("Erro: " + ex.Message + " Não foi possível consultar a data da emissão, foram adicionadas data e hora atuais!");
-                }
                 if (listNumero != null && listNumero.Count > 0)
                 {
+                    // data de emissao
+                    string numCompletoNFSe = envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item + "." + listNumero[2].InnerText + "." + listSerie[0].InnerText;
+                    string dtAux;
+                    dtAux = System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+                    try
+                    {
+
+                        StreamReader lote = new StreamReader("lotes\\" + numCompletoNFSe);
+                        dtAux = lote.ReadLine();
+
+                    }
+                    catch (Exception ex)
+                    {
+                        nfsecomum.Log.WriteLine("Erro: " + ex.Message + " Não foi possível consultar a data da emissão, foram adicionadas data e hora atuais!");
+                    }
                     // Monta o Retorno da Consulta
                     string a_Numero = listNumero[0].InnerText;
                     string a_CodigoVerificacao = listCodigoVerificacao[0].InnerText;

@@ -134,16 +134,28 @@ namespace tests
         }
 
         [Fact]
-        public void ConsultarLoteRpsPeloProtocolo()
+        public void ConsultarNfseRpsRejeitadoDevolveCodigoEMensagemDoServico()
+        {
+            string resposta = "";
+            plugin.BeltaroConsultarNfseRps(ConsultaRps("11222333000181", "99"), url, null, ref resposta);
+            Assert.Contains("<ListaMensagemRetorno>", resposta);
+            Assert.Contains("<MensagemRetorno><Codigo>E92</Codigo><Mensagem>RPS 99/A1 não encontrado</Mensagem></MensagemRetorno>", resposta);
+        }
+
+        [Theory]
+        [InlineData("16.A1.1", "<Situacao>4</Situacao><ListaNfse><CompNfse>", "<Numero>202100000043</Numero>")]
+        [InlineData("99.A1", "<Situacao>3</Situacao><ListaMensagemRetorno>", "<Codigo>E92</Codigo>")]
+        public void ConsultarLoteRpsPeloProtocolo(string protocolo, string situacao, string conteudo)
         {
             nfsetipos.BeltaroConsultarLoteRpsEnvio envio = new nfsetipos.BeltaroConsultarLoteRpsEnvio();
-            envio.ConsultarLoteRpsEnvio = new nfsetipos.ConsultarLoteRpsEnvio { Protocolo = "16.A1.1" };
+            envio.ConsultarLoteRpsEnvio = new nfsetipos.ConsultarLoteRpsEnvio { Protocolo = protocolo };
             envio.ConsultarLoteRpsEnvio.Prestador = new nfsetipos.tcIdentificacaoPrestador { CpfCnpj = Cnpj("11222333000181") };
             envio.Credenciais = new nfsetipos.tcCredenciais();
             string resposta = "";
             plugin.BeltaroConsultarLoteRps(envio, url, null, ref resposta);
             Assert.StartsWith("<ConsultarLoteRpsResposta", resposta);
-            Assert.Contains("<Situacao>4</Situacao><ListaNfse><CompNfse><Nfse><InfNfse><Numero>202100000043</Numero>", resposta);
+            Assert.Contains(situacao, resposta);
+            Assert.Contains(conteudo, resposta);
         }
     }
 }
