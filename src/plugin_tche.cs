@@ -138,7 +138,7 @@ namespace plugins
                 XmlNodeList listCodigoVerificacao = docSoap.GetElementsByTagName("CodigoVerificacao", "*");
                 XmlNodeList listIdentificacaoRps = docSoap.GetElementsByTagName("IdentificacaoRps", "*");
 
-                if (listNumero != null && listNumero.Count > 0)
+                if (listNumero != null && listNumero.Count > 2)
                 {
                     // data de emissao
                     string numCompletoNFSe = envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item + "." + listNumero[2].InnerText + "." + listSerie[0].InnerText;
@@ -149,6 +149,7 @@ namespace plugins
 
                         StreamReader lote = new StreamReader("lotes\\" + numCompletoNFSe);
                         dtAux = lote.ReadLine();
+                        lote.Close();
 
                     }
                     catch (Exception ex)
@@ -168,7 +169,7 @@ namespace plugins
 
                     resposta = cod;
                 }
-                else if (listNumero == null || listNumero.Count == 0)
+                else if (listNumero == null || listNumero.Count <= 2)
                 {
                     // Pega o Retorno da Consulta caso não tenha o número com a Mensagem de Retorno
                     string resp = response;

@@ -133,13 +133,15 @@ namespace tests
             Assert.Contains("<IdentificacaoRps><Numero>15</Numero><Serie>A1</Serie>", resposta);
         }
 
-        [Fact]
-        public void ConsultarNfseRpsRejeitadoDevolveCodigoEMensagemDoServico()
+        [Theory]
+        [InlineData("99", "<MensagemRetorno><Codigo>E92</Codigo><Mensagem>RPS 99/A1 não encontrado</Mensagem></MensagemRetorno>")]
+        [InlineData("17", "<MensagemRetorno><Codigo>E160</Codigo><Mensagem>Alíquota do ISS inválida</Mensagem></MensagemRetorno>")]
+        public void ConsultarNfseRpsRejeitadoDevolveCodigoEMensagemDoServico(string numero, string mensagem)
         {
             string resposta = "";
-            plugin.BeltaroConsultarNfseRps(ConsultaRps("11222333000181", "99"), url, null, ref resposta);
+            plugin.BeltaroConsultarNfseRps(ConsultaRps("11222333000181", numero), url, null, ref resposta);
             Assert.Contains("<ListaMensagemRetorno>", resposta);
-            Assert.Contains("<MensagemRetorno><Codigo>E92</Codigo><Mensagem>RPS 99/A1 não encontrado</Mensagem></MensagemRetorno>", resposta);
+            Assert.Contains(mensagem, resposta);
         }
 
         [Theory]

@@ -67,6 +67,13 @@ namespace servidor_tche
             {
                 return Mensagem("E92", "RPS " + numero + "/" + serie + " não encontrado");
             }
+            if (nfse.Attribute("Codigo") != null)
+            {
+                // RPS rejeitado no processamento do lote: a mensagem vem por RPS, com a identificação dele
+                return Elemento("ConsultarNfseRpsResposta", Elemento("ListaMensagemRetornoLote", Elemento("MensagemRetornoLote",
+                    Elemento("IdentificacaoRps", Elemento("Numero", numero), Elemento("Serie", serie), Elemento("Tipo", tipo)),
+                    Elemento("Codigo", (string)nfse.Attribute("Codigo")), Elemento("Mensagem", (string)nfse.Attribute("Mensagem"))))).ToString();
+            }
             return Elemento("ConsultarNfseRpsResposta", Elemento("CompNfse", Elemento("Nfse", Elemento("InfNfse",
                 Elemento("Numero", (string)nfse.Attribute("Numero")),
                 Elemento("CodigoVerificacao", (string)nfse.Attribute("CodigoVerificacao")),
