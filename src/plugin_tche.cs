@@ -173,18 +173,18 @@ namespace plugins
                 {
                     // Pega o Retorno da Consulta caso não tenha o número com a Mensagem de Retorno
                     string resp = response;
-                    XmlNodeList listOP4C1 = docSoap.GetElementsByTagName("MensagemRetornoLote", "*");
-                    if (listOP4C1.Count == 0)
+                    XmlNodeList listMensagemRetornoLote = docSoap.GetElementsByTagName("MensagemRetornoLote", "*");
+                    if (listMensagemRetornoLote.Count == 0)
                     {
                         resp = "<MensagemRetorno><Codigo>E999</Codigo><Mensagem>Resposta da Prefeitura retornada vazia</Mensagem><Correcao>Verefique se os campos enviados estão com o número corretos de caracteres a ser enviados!</Correcao></MensagemRetorno>";
                     }
 
-                    XmlNodeList listOP4cod = docSoap.GetElementsByTagName("Codigo", "*");
-                    XmlNodeList listOP4Msg = docSoap.GetElementsByTagName("Mensagem", "*");
+                    XmlNodeList listCodigo = docSoap.GetElementsByTagName("Codigo", "*");
+                    XmlNodeList listMensagem = docSoap.GetElementsByTagName("Mensagem", "*");
 
-                    for (int j = 0; j < (listOP4cod).Count; j++)
+                    for (int j = 0; j < listCodigo.Count; j++)
                     {
-                        resp = resp + "<MensagemRetorno><Codigo>" + listOP4cod[j].InnerText + "</Codigo><Mensagem>" + listOP4Msg[j].InnerText + "</Mensagem></MensagemRetorno>";
+                        resp = resp + "<MensagemRetorno><Codigo>" + listCodigo[j].InnerText + "</Codigo><Mensagem>" + listMensagem[j].InnerText + "</Mensagem></MensagemRetorno>";
                         nfsecomum.Log.WriteLine("RESP " + resp);
                     }
 
