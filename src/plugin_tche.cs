@@ -94,8 +94,7 @@ namespace plugins
             serializer.Serialize(stream, pedido);
             stream.Seek(0, SeekOrigin.Begin);
             byte[] buffer = new byte[stream.Length];
-            int toRead = checked((int)stream.Length);
-            stream.Read(buffer, 0, toRead);
+            stream.Read(buffer, 0, buffer.Length);
             String xml = System.Text.Encoding.UTF8.GetString(buffer);
             nfsecomum.Log.WriteLine("ENVIO convertido\r\n" + xml);
 
