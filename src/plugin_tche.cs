@@ -159,14 +159,11 @@ namespace plugins
                     string a_Numero = listNumero[0].InnerText;
                     string a_CodigoVerificacao = listCodigoVerificacao[0].InnerText;
                     string a_IdentificacaoRpsSerie = listSerie[0].InnerText;
-                    string cod;
-                    cod = "<ConsultarNfseRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><CompNfse>" +
+                    resposta = "<ConsultarNfseRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><CompNfse>" +
                             "<Nfse><InfNfse><Numero>" + a_Numero + "</Numero><CodigoVerificacao>" + a_CodigoVerificacao + "</CodigoVerificacao><DataEmissao>" + dtAux + "</DataEmissao>" +
                             "<DeclaracaoPrestacaoServico><InfDeclaracaoPrestacaoServico><Rps><IdentificacaoRps><Numero>" + listNumero[2].InnerText + "</Numero><Serie>" +
                             a_IdentificacaoRpsSerie + "</Serie><Tipo>1</Tipo></IdentificacaoRps><DataEmissao>" + dtAux + "</DataEmissao>" +
                             "<Status>1</Status></Rps><Competencia>" + dtAux + "</Competencia></InfDeclaracaoPrestacaoServico></DeclaracaoPrestacaoServico></InfNfse></Nfse></CompNfse></ConsultarNfseRpsResposta>";
-
-                    resposta = cod;
                 }
                 else if (listNumero == null || listNumero.Count <= 2)
                 {
